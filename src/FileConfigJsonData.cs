@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace Elvovia.Setup.ClassLibraries.FileJsonParser
+{
+    /// <summary>
+    /// FileConfigJsonDataCompareResults Object
+    /// </summary>
+    public class FileConfigJsonDataCompareResults
+    {
+        #region [Notify Log Event Handlers]
+        public event NotifyConfigJsonLogEventHandler NotifyLogEvent;
+        #endregion
+        #region [Variables]
+        public String strTargetDirectory;
+        public String strBackupDirectory;
+        public List<ConfigJsonData> ListFileTargetDirectory;
+        public List<ConfigJsonData> ListFileBackupDirectory;
+        public List<ConfigJsonData> ListFileOnlyInBackupDirectory;
+        public List<String> ListFileTargetBadConfigFormat;
+        public List<String> ListFileBackupBadConfigFormat;
+        public List<ConfigJsonKeyData> ListKeyTargetModifiedWithCopyBackupDirDataToTargetDirData;
+        #endregion
+        #region [Constructor]
+        public FileConfigJsonDataCompareResults()
+        {
+            strTargetDirectory = String.Empty;
+            strBackupDirectory = String.Empty;
+            ListFileTargetDirectory = new List<ConfigJsonData>();
+            ListFileBackupDirectory = new List<ConfigJsonData>();
+            // Left null rather than empty like the other lists, so any reader must check for null
+            // before enumerating it.
+            ListFileOnlyInBackupDirectory = null;
+            ListFileTargetBadConfigFormat = new List<string>();
+            ListFileBackupBadConfigFormat = new List<string>();
+            ListKeyTargetModifiedWithCopyBackupDirDataToTargetDirData = new List<ConfigJsonKeyData>();
+        }
+        #endregion
+        #region [Log Methods]
+        public void Log(String strLog)
+        {
+            FireNotifyLogString(strLog);
+        }
+        #endregion
+
+        #region [Methods]
+        /// <summary>
+        /// Reports counts only; the extra newline after the title leaves a blank line before the
+        /// separator.
+        /// </summary>
+        public String GetStringInfo()
+        {
+            var sbInfo = new StringBuilder();
+
+            sbInfo.AppendLine("Config Files Comparing information" + Environment.NewLine);
+            sbInfo.AppendLine("----------------------------------------");
+            sbInfo.AppendLine(String.Format("Target Config Directory: {0}", strTargetDirectory));
+            sbInfo.AppendLine(String.Format("Backup Config Directory: {0}", strBackupDirectory));
+            sbInfo.AppendLine(String.Format("Target Directory Number of Config Files: {0}", ListFileTargetDirectory.Count()));
+            sbInfo.AppendLine(String.Format("Target Directory Number of Bad Format Config Files: {0}", ListFileTargetBadConfigFormat.Count()));
+            sbInfo.AppendLine(String.Format("Backup Directory Number of Config Files: {0}", ListFileBackupDirectory.Count()));
+            sbInfo.AppendLine(String.Format("Backup Directory Number of Bad Format Config Files: {0}", ListFileBackupBadConfigFormat.Count()));
+            sbInfo.AppendLine("----------------------------------------");
+
+            return sbInfo.ToString();
+        }
+        #endregion
+        #region [Notify Log Event Methods]
+
+        /// <summary>
+        /// With no subscribers the log text is dropped without error.
+        /// </summary>
+        public void FireNotifyLogString(string strLog)
+        {
+
+            // If there are listeners then invoke the delegates (event handlers)
+            if (NotifyLogEvent != null)
+            {
+                // Create event args containing the log string
+                NotifyConfigJsonLogEventArgs arg = new NotifyConfigJsonLogEventArgs(strLog);
+
+                // Call each event handler
+                NotifyLogEvent(this, arg);
+            }
+
+        }
+        #endregion
+        #region [Copy Backup Dir Data to Target Dir Data]
+        /// <summary>
+        /// Writes the backup value of every differing key into its target config file, logging each
+        /// difference. Returns false only when an exception stops the pass.
+        /// </summary>
+        public bool CopyBackupDirDataToTargetDirData()
+        {
+            bool bResult = true;
+            Log(String.Format("Compare Backup and Target directory"));
+            // Any exception ends the whole pass: files and keys already written stay changed and
+            // stay recorded, and the method returns false.
+            try
+            {
+                foreach (var fileTargetDirData in ListFileTargetDirectory)
+                {
+                    // A file with no backup counterpart is only logged and never modified.
+                    if (fileTargetDirData.ConfigBkpNotPresent)
+                    {
+                        Log(String.Format("Config file in backup directory not found - Path Target: {0}", fileTargetDirData.strFileConfigFullPath));
+                    }
+                    else
+                    {
+                        // Section and key count differences are only reported; values are copied
+                        // only when the content flag below is set.
+                        if (fileTargetDirData.ConfigBkpNumberOfSectionsIsDifferent)
+                        {
+                            Log(String.Format("Config file in backup directory has a sections number different - Path: {0}", fileTargetDirData.strFileConfigFullPath));
+                        }
+                        if (fileTargetDirData.ConfigBkpNumberOfKeysIsDifferent)
+                        {
+                            Log(String.Format("Config file in backup directory has a keys number different - Path: {0}", fileTargetDirData.strFileConfigFullPath));
+                        }
+
+                        if (fileTargetDirData.ConfigBkpContentIsDifferent)
+                        {
+                            Log(String.Format("Config file in backup directory has different values - Path: {0}", fileTargetDirData.strFileConfigFullPath));
+                            // Numbering restarts at 1 for each file and also counts keys whose
+                            // write then fails.
+                            int nPos = 0;
+                            foreach (var sectionTargetDirData in fileTargetDirData.Sections)
+                            {
+                                if (!sectionTargetDirData.SectionBkpNotPresent)
+                                {
+                                    foreach (var keyTargetDirData in sectionTargetDirData.Keys)
+                                    {
+                                        // Only keys present in both copies whose values differ are
+                                        // written; keys missing from the backup keep their target
+                                        // value.
+                                        if (!keyTargetDirData.KeyBkpNotPresent && keyTargetDirData.ValueBkpIsDifferent)                                        
+                                        {
+                                                nPos++;
+                                                Log(String.Format("{0}) Section: {1} Key: {2} Backup value: {3} Target value: {4}", nPos, sectionTargetDirData.SectionName, keyTargetDirData.KeyName, keyTargetDirData.ValueBkp, keyTargetDirData.Value));
+                                                // Passes the backup value first, then the current
+                                                // target value.
+                                                bool bWriteResult = keyTargetDirData.ConfigWriteValueStringEx(fileTargetDirData.strFileConfigFullPath, fileTargetDirData, sectionTargetDirData, keyTargetDirData.ValueBkp, keyTargetDirData.Value, String.Empty);
+                                            if (bWriteResult)
+                                            {
+                                                // Points the key's file reference at the target
+                                                // file, so each recorded key names the file it was
+                                                // written into.
+                                                keyTargetDirData.SectionRef.FileConfigRef.strFileConfigFullPath = fileTargetDirData.strFileConfigFullPath;
+                                                keyTargetDirData.SectionRef.FileConfigRef.strFileConfigName = fileTargetDirData.strFileConfigName;
+                                                keyTargetDirData.SectionRef.FileConfigRef.strFilePath = fileTargetDirData.strFilePath;
+
+                                                // Only successful writes are added, and the list is
+                                                // never cleared here, so repeated calls accumulate
+                                                // entries.
+                                                ListKeyTargetModifiedWithCopyBackupDirDataToTargetDirData.Add(keyTargetDirData);
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                bResult = false;
+                Log(String.Format("###ERROR: copying backup config data - Error Details: {0}", e.Message));
+            }
+
+            return bResult;
+        }
+        #endregion
+    }
+
+    public class ConfigJsonParsingException : Exception
+    {
+        public enum ConfigJsonParsingExceptionType
+        {
+            /// <summary>
+            /// Numbering starts at 1, so the default value 0 names no member.
+            /// </summary>
+            DuplicateKey = 1,
+            DuplicateSection,
+            Format,
+            EmptySectionName,
+            KeysWithoutSection
+        }
+        public ConfigJsonParsingExceptionType exType;
+        public string fieldError;
+
+        /// <summary>
+        /// The message is always prefixed with "Parsing Error: ".
+        /// </summary>
+        public ConfigJsonParsingException(string msg, ConfigJsonParsingExceptionType type, string field) : base("Parsing Error: " + msg)
+        {
+            exType = type;
+            fieldError = field;
+        }
+        public ConfigJsonParsingException(string msg, ConfigJsonParsingExceptionType type, string field, Exception innerException) : base("Parsing Error: " + msg, innerException)
+        {
+            exType = type;
+            fieldError = field;
+        }
+
+    }
+
+}
