@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Elvovia.Setup.ClassLibraries.FileJsonParser
 {
@@ -173,6 +175,167 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
             }
 
             return bResult;
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// One parsed config file: its sections, its JSON tree and the flags of a comparison
+    /// </summary>
+    public class ConfigJsonData : ICloneable
+    {
+        #region [Variables]
+        public String strFileConfigName;
+        public String strFileConfigFullPath;
+        public String strFilePath;
+        public JObject JsonRootObject;
+        public ConfigJsonSectionDataCollection Sections;
+        public ConfigJsonData ConfigBackupRef;
+        public bool ConfigBkpNotPresent;
+        public bool ConfigBkpNumberOfSectionsIsDifferent;
+        public bool ConfigBkpNumberOfKeysIsDifferent;
+        public bool ConfigBkpContentIsDifferent;
+        #endregion
+        #region [Constructor]
+        public ConfigJsonData()
+        {
+            strFileConfigName = String.Empty;
+            strFileConfigFullPath = String.Empty;
+            strFilePath = String.Empty;
+            Sections = new ConfigJsonSectionDataCollection();
+        }
+        #endregion
+        #region [Methods]
+        /// <summary>
+        /// The file's folder relative to strRootPath, empty for a file directly in it.
+        /// </summary>
+        public String GetRelativePath(String strRootPath)
+        {
+            String strRoot = Path.GetFullPath(strRootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            String strFolder = Path.GetFullPath(strFilePath);
+            if (strFolder.Length <= strRoot.Length)
+                return String.Empty;
+            return strFolder.Substring(strRoot.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// Member-wise copy: the clone shares the sections and the JSON tree.
+        /// </summary>
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// The sections of a config file
+    /// </summary>
+    public class ConfigJsonSectionDataCollection : List<ConfigJsonSectionData>
+    {
+        public void AddSection(String strSectionName, JToken sectionJTokenRef)
+        {
+            ConfigJsonSectionData sectionData = new ConfigJsonSectionData();
+            sectionData.SectionName = strSectionName;
+            Add(sectionData);
+        }
+
+        public ConfigJsonSectionData GetSectionData(String strSectionName)
+        {
+            return Find(ii => ii.SectionName == strSectionName);
+        }
+    }
+
+    /// <summary>
+    /// One top-level property of a config file
+    /// </summary>
+    public class ConfigJsonSectionData
+    {
+        #region [Variables]
+        public String SectionName;
+        public ConfigJsonKeyDataCollection Keys;
+        public ConfigJsonData FileConfigRef;
+        public bool SectionBkpNotPresent;
+        public bool SectionBkpNumberOfKeysIsDifferent;
+        public int KeysBkpNum;
+        #endregion
+        #region [Constructor]
+        public ConfigJsonSectionData()
+        {
+            SectionName = String.Empty;
+            Keys = new ConfigJsonKeyDataCollection();
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// The keys of a section, one for each JSON path
+    /// </summary>
+    public class ConfigJsonKeyDataCollection : List<ConfigJsonKeyData>
+    {
+        /// <summary>
+        /// A path already present gets the new (joined) value on the key already there.
+        /// </summary>
+        public void AddKey(String strKeyName, String strValue, ConfigJsonSectionData sectionData, JToken keyJTokenRef)
+        {
+            ConfigJsonKeyData keyData = Find(ii => ii.KeyName == strKeyName);
+            if (keyData == null)
+            {
+                keyData = new ConfigJsonKeyData();
+                keyData.KeyName = strKeyName;
+                keyData.SectionRef = sectionData;
+                keyData.KeyJTokenRef = keyJTokenRef;
+                Add(keyData);
+            }
+            keyData.Value = strValue;
+        }
+    }
+
+    /// <summary>
+    /// One leaf value of a config file, named by its JSON path
+    /// </summary>
+    public class ConfigJsonKeyData
+    {
+        #region [Variables]
+        public String KeyName;
+        public String Value;
+        public String ValueBkp;
+        public JToken KeyJTokenRef;
+        public ConfigJsonSectionData SectionRef;
+        public ConfigJsonKeyData KeyBackupRef;
+        public bool KeyBkpNotPresent;
+        public bool ValueBkpIsDifferent;
+        #endregion
+        #region [Constructor]
+        public ConfigJsonKeyData()
+        {
+            KeyName = String.Empty;
+            Value = String.Empty;
+            ValueBkp = String.Empty;
+        }
+        #endregion
+        #region [Methods]
+        /// <summary>
+        /// Sets this key to strNewValue in the file's JSON tree and saves the tree to strFileConfigFullPath.
+        /// A number or a boolean keeps its JSON type when strNewValue reads as one; any other value is a string.
+        /// </summary>
+        public bool ConfigWriteValueStringEx(String strFileConfigFullPath, ConfigJsonData fileConfigData, ConfigJsonSectionData sectionData, String strNewValue, String strOldValue, String strComment)
+        {
+            JValue jNewValue = new JValue(strNewValue);
+            long lValue;
+            double dValue;
+            bool bValue;
+            if (KeyJTokenRef.Type == JTokenType.Integer && long.TryParse(strNewValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out lValue))
+                jNewValue = new JValue(lValue);
+            else if ((KeyJTokenRef.Type == JTokenType.Integer || KeyJTokenRef.Type == JTokenType.Float) && double.TryParse(strNewValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dValue))
+                jNewValue = new JValue(dValue);
+            else if (KeyJTokenRef.Type == JTokenType.Boolean && bool.TryParse(strNewValue, out bValue))
+                jNewValue = new JValue(bValue);
+
+            KeyJTokenRef.Replace(jNewValue);
+            KeyJTokenRef = jNewValue;
+            File.WriteAllText(strFileConfigFullPath, fileConfigData.JsonRootObject.ToString());
+            return true;
         }
         #endregion
     }

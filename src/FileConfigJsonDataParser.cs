@@ -439,6 +439,8 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                                 {
                                     KeyTarget.ValueBkp = KeyBkp.Value;
                                     KeyBkp.ValueBkp = KeyTarget.Value;
+                                    KeyTarget.ValueBkpIsDifferent = true;
+                                    KeyBkp.ValueBkpIsDifferent = true;
                                     ConfigTarget.ConfigBkpContentIsDifferent = true;
                                     ConfigBkp.ConfigBkpContentIsDifferent = true;
                                 }
