@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace Elvovia.Setup.ClassLibraries.FileJsonParser
@@ -70,10 +71,10 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                 {
                     using (StreamReader sr = new StreamReader(fs, fileEncoding))
                     {
-                        // ReadData yields null when the JSON does not parse, and the next line
-                        // then throws NullReferenceException, which the IOException handler below
-                        // does not catch.
+                        // ReadData yields null when the JSON does not parse.
                         F = ReadData(sr);
+                        if (F == null)
+                            throw new ConfigJsonParsingException($"Could not parse file {strFileConfigPath}", ConfigJsonParsingException.ConfigJsonParsingExceptionType.Format, "");
                         F.strFileConfigName = Path.GetFileName(strFileConfigPath);
                         F.strFileConfigFullPath = strFileConfigPath;
                         F.strFilePath = Path.GetDirectoryName(strFileConfigPath);
@@ -180,10 +181,9 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                     {
                         // foo[,,,]
 
-                        if (token.ToString().Contains('['))
+                        if (token.Type == JTokenType.Array)
                         {
-                            // A leaf whose text contains '[' is stored as path "[0]" with an empty
-                            // value.
+                            // An empty array is stored as path "[0]" with an empty value.
                             nodes.Add(parentLocation + "[0]", "");
 
                             var strSecKeyName = parentLocation + "[0]";
@@ -243,7 +243,8 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                 // throws and ends here as null.
                 F.JsonRootObject = JObject.Parse(json);
 
-                if (F.JsonRootObject != null)
+                // An empty root object has no sections and no keys.
+                if (F.JsonRootObject != null && F.JsonRootObject.HasValues)
                 {
                     var nodes = new Dictionary<string, string>();
                     ParseJson(ref F, 0, null, F.JsonRootObject, nodes);
@@ -548,12 +549,12 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                 strSearchPattern = "*.json";
             }
 
-            // This check and the assignment inside the lock are not atomic, so two calls can both
-            // pass and then queue on the lock.
-            if (_bInCompare)
+            // The lock is only tried, so a call made while another Compare holds it returns null
+            // instead of queuing.
+            if (_bInCompare || !Monitor.TryEnter(_oLockCompare))
                 return null;
 
-            lock (_oLockCompare)
+            try
             {
                 _bInCompare = true;
                 try
@@ -677,6 +678,10 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                 }
 
                 return ConfigCompareResults;
+            }
+            finally
+            {
+                Monitor.Exit(_oLockCompare);
             }
 
         }

@@ -47,16 +47,17 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser.Tests
         [Fact]
         public void ReadFile_MakesSectionsAndKeysByJsonPath()
         {
-            string strPath = Write("a.json", "{ \"A\": { \"B\": { \"C\": \"v\" }, \"L\": [ 1, 2 ] }, \"D\": true, \"E\": [] }");
+            string strPath = Write("a.json", "{ \"A\": { \"B\": { \"C\": \"v\" }, \"L\": [ 1, 2 ] }, \"D\": true, \"E\": [], \"F\": \"x[1]\" }");
 
             ConfigJsonData config = _parser.ReadFile(strPath);
 
-            Assert.Equal(new[] { "A", "D", "E" }, config.Sections.Select(ss => ss.SectionName));
+            Assert.Equal(new[] { "A", "D", "E", "F" }, config.Sections.Select(ss => ss.SectionName));
             Assert.Equal(new[] { "A.B.C", "A.L[0]", "A.L[1]" }, config.Sections.GetSectionData("A").Keys.Select(kk => kk.KeyName));
             Assert.Equal("v", Key(config, "A.B.C").Value);
             Assert.Equal("2", Key(config, "A.L[1]").Value);
             Assert.Equal("True", Key(config, "D").Value);
             Assert.Equal("", Key(config, "E[0]").Value);
+            Assert.Equal("x[1]", Key(config, "F").Value);
             Assert.Equal("a.json", config.strFileConfigName);
             Assert.Same(config.Sections.GetSectionData("A"), Key(config, "A.B.C").SectionRef);
         }
@@ -66,6 +67,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser.Tests
         {
             Assert.Throws<ArgumentException>(() => _parser.ReadFile(string.Empty));
             Assert.Throws<ConfigJsonParsingException>(() => _parser.ReadFile(Path.Combine(_strRoot, "missing.json")));
+            Assert.Throws<ConfigJsonParsingException>(() => _parser.ReadFile(Write("bad.json", "not json")));
             using (var reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes("[ 1, 2 ]"))))
             {
                 Assert.Null(_parser.ReadData(reader));
