@@ -99,7 +99,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
         public bool CopyBackupDirDataToTargetDirData()
         {
             bool bResult = true;
-            Log(String.Format("Compare Backup and Target directory"));
+            Log("Compare Backup and Target directory");
             // Any exception ends the whole pass: files and keys already written stay changed and
             // stay recorded, and the method returns false.
             try

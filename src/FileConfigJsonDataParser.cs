@@ -146,11 +146,10 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                     // section that was set before.
                     if (iLeafLevel == 0 && !string.IsNullOrEmpty(parentLocation))
                     {
-                        var strSectionName = parentLocation;
-                        if (configData.Sections.FirstOrDefault(ii => ii.SectionName == strSectionName) == null)
+                        if (configData.Sections.FirstOrDefault(ii => ii.SectionName == parentLocation) == null)
                         {
-                            configData.Sections.AddSection(strSectionName, token);
-                            currentSection = configData.Sections.GetSectionData(strSectionName);
+                            configData.Sections.AddSection(parentLocation, token);
+                            currentSection = configData.Sections.GetSectionData(parentLocation);
                             currentSection.FileConfigRef = configData;
 
                         }
@@ -171,9 +170,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                     // "a" then "b" gives "a|b", and the key is added again with the joined value.
                     nodes[parentLocation] = nodes[parentLocation] + '|' + token.ToString();
 
-                    var strSecKeyName = parentLocation;
-                    var strSecKeyValue = nodes[parentLocation];
-                    AddKeyToKeyValueCollection(strSecKeyName, strSecKeyValue, currentSection.Keys, currentSection, token);
+                    AddKeyToKeyValueCollection(parentLocation, nodes[parentLocation], currentSection.Keys, currentSection, token);
                 }
                 else
                 {
@@ -187,8 +184,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                             nodes.Add(parentLocation + "[0]", "");
 
                             var strSecKeyName = parentLocation + "[0]";
-                            var strSecKeyValue = nodes[strSecKeyName];
-                            AddKeyToKeyValueCollection(strSecKeyName, strSecKeyValue, currentSection.Keys, currentSection, token);
+                            AddKeyToKeyValueCollection(strSecKeyName, nodes[strSecKeyName], currentSection.Keys, currentSection, token);
 
                         }
                         else
@@ -197,9 +193,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                             // ContainsKey test above guards the same key.
                             nodes.Add(parentLocation, token.ToString());
 
-                            var strSecKeyName = parentLocation;
-                            var strSecKeyValue = nodes[strSecKeyName];
-                            AddKeyToKeyValueCollection(strSecKeyName, strSecKeyValue, currentSection.Keys, currentSection, token);
+                            AddKeyToKeyValueCollection(parentLocation, nodes[parentLocation], currentSection.Keys, currentSection, token);
 
                         }
 
@@ -209,9 +203,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
                         // foo
                         nodes.Add(token.Path, token.ToString());
 
-                        var strSecKeyName = token.Path;
-                        var strSecKeyValue = nodes[strSecKeyName];
-                        AddKeyToKeyValueCollection(strSecKeyName, strSecKeyValue, currentSection.Keys, currentSection, token);
+                        AddKeyToKeyValueCollection(token.Path, nodes[token.Path], currentSection.Keys, currentSection, token);
                     }
                 }
                 return false;
@@ -307,9 +299,7 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
         public FileConfigJsonDataCompareResults Analyze(String strPathTargetDirectory)
         {
             // Effettua la comparazione per capire se il path include dei file .json
-            FileConfigJsonDataCompareResults ComparisonResults = Compare(strPathTargetDirectory, String.Empty);
-
-            return ComparisonResults;
+            return Compare(strPathTargetDirectory, String.Empty);
         }
 
         /////////////////////////////////////////////////////////////////
